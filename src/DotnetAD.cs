@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.DirectoryServices;
 
 namespace Inclive
@@ -18,6 +19,11 @@ namespace Inclive
 		private const int NormalDisabledAccount = 514;
 		private const int AccountDisable = 2;
 
+		// Under Mono, closing a connection races with its reader thread and can throw or end the
+		// program, and so does the finalizer that closes it; every entry and search is therefore
+		// kept here, and their connections end with the program.
+		private static ArrayList Opened = new ArrayList();
+
 		public static DirectoryEntry CreateNewUser(string username)
 		{
 			// an account that is already there is left alone
@@ -31,8 +37,8 @@ namespace Inclive
 			de.Properties["sAMAccountName"].Value = username;
 			de.Properties["userAccountControl"].Value = NormalDisabledAccount.ToString();
 			de.CommitChanges();
-			users.Close();
-			return de;
+			// the caller closes the entry it gets, so it gets one that has not connected yet
+			return GetDirectoryObject(GetDN(de));
 		}
 
 		public static bool UserExists(string username)
@@ -55,7 +61,6 @@ namespace Inclive
 			DirectoryEntry de = GetUser(username);
 			de.Properties["userPassword"].Value = password;
 			de.CommitChanges();
-			de.Close();
 		}
 
 		public static void AddUserToGroup(string username, string groupname)
@@ -67,8 +72,6 @@ namespace Inclive
 
 			group.Properties["member"].Add(GetDN(user));
 			group.CommitChanges();
-			group.Close();
-			user.Close();
 		}
 
 		private static void SetAccountDisabled(string username, bool disabled)
@@ -82,7 +85,6 @@ namespace Inclive
 				flags = flags & ~AccountDisable;
 			de.Properties["userAccountControl"].Value = flags.ToString();
 			de.CommitChanges();
-			de.Close();
 		}
 
 		private static DirectoryEntry GetUser(string username)
@@ -100,22 +102,21 @@ namespace Inclive
 
 		private static DirectoryEntry FindOne(string filter)
 		{
-			// search the whole domain for the first object that matches; the entry found is opened
-			// anew, as closing the domain entry also closes the connection of the results
-			DirectoryEntry domain = GetDirectoryObject(GetDomainDN());
-			DirectorySearcher search = new DirectorySearcher(domain, filter);
+			// search the whole domain for the first object that matches
+			DirectorySearcher search = new DirectorySearcher(GetDirectoryObject(GetDomainDN()), filter);
 			search.SearchScope = SearchScope.Subtree;
+			Opened.Add(search);
 			SearchResult result = search.FindOne();
-			search.Dispose();
-			domain.Close();
 			if(result == null)
 				return null;
-			return GetDirectoryObject(GetDN(result.GetDirectoryEntry()));
+			return result.GetDirectoryEntry();
 		}
 
 		private static DirectoryEntry GetDirectoryObject(string dn)
 		{
-			return new DirectoryEntry(ADFullPath + "/" + dn, ADAdminUser, ADAdminPassword);
+			DirectoryEntry de = new DirectoryEntry(ADFullPath + "/" + dn, ADAdminUser, ADAdminPassword);
+			Opened.Add(de);
+			return de;
 		}
 
 		private static string GetDomainDN()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.DirectoryServices;
 using System.IO;
 using System.Linq;
@@ -18,6 +19,9 @@ namespace ADHelp.Tests
 	{
 		private const string AdminDN = "CN=Administrator,CN=Users,DC=sampledomain,DC=example";
 		private const string BrowserLog = "/tmp/wrapperlite-browser.log";
+
+		// the test's own entries are kept open for the reason DotnetAD gives
+		private static ArrayList Opened = new ArrayList();
 
 		[Fact]
 		public void MainOpensTheWindowAndCloseEndsIt()
@@ -97,7 +101,7 @@ namespace ADHelp.Tests
 			}
 			// binds as the user with the new password
 			string dn = "CN=" + user + ",CN=Users,DC=sampledomain,DC=example";
-			new DirectoryEntry("LDAP://127.0.0.1/" + dn, dn, "Secret1").RefreshCache();
+			Entry(dn, dn, "Secret1").RefreshCache();
 		}
 
 		[Fact]
@@ -109,7 +113,7 @@ namespace ADHelp.Tests
 				Click(form, "CmdCreate");
 				Assert.Null(Click(form, "CmdGroup"));
 			}
-			DirectoryEntry group = new DirectoryEntry("LDAP://127.0.0.1/CN=Domain Users,CN=Users,DC=sampledomain,DC=example", AdminDN, "Password");
+			DirectoryEntry group = Entry("CN=Domain Users,CN=Users,DC=sampledomain,DC=example", AdminDN, "Password");
 			Assert.Contains("CN=" + user + ",CN=Users,DC=sampledomain,DC=example", group.Properties["member"].Cast<string>(), StringComparer.OrdinalIgnoreCase);
 		}
 
@@ -217,7 +221,14 @@ namespace ADHelp.Tests
 		// Reads the user's entry back from the directory.
 		private static DirectoryEntry User(string user)
 		{
-			return new DirectoryEntry("LDAP://127.0.0.1/CN=" + user + ",CN=Users,DC=sampledomain,DC=example", AdminDN, "Password");
+			return Entry("CN=" + user + ",CN=Users,DC=sampledomain,DC=example", AdminDN, "Password");
+		}
+
+		private static DirectoryEntry Entry(string dn, string username, string password)
+		{
+			DirectoryEntry de = new DirectoryEntry("LDAP://127.0.0.1/" + dn, username, password);
+			Opened.Add(de);
+			return de;
 		}
 	}
 }
