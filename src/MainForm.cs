@@ -582,8 +582,7 @@ namespace ADHelp
 		{
 			// Looks up the clicked link in the label's own collection so the visited state is set
 			// on that entry.
-			LinkLabel.Link li = lnkWrapper.Links[lnkWrapper.Links.IndexOf(e.Link)];
-			li.Visited = true;
+			lnkWrapper.Links[lnkWrapper.Links.IndexOf(e.Link)].Visited = true;
 
 			// LinkData is the string attached in MainForm_Load; a text without a scheme is handed
 			// to the shell as is.
